@@ -85,6 +85,7 @@ namespace AutoMate.Importing
                     result = AML3ConversionResult.Canceled;
                 }
             }
+            import.Dispose();
 
             // Clears the wait cursor on every path that returns normally; an exception thrown
             // before this point leaves it set.
@@ -118,9 +119,13 @@ namespace AutoMate.Importing
                 string password = string.Empty;
                 Application.Current.Dispatcher.Invoke(DispatcherPriority.Normal, new Action(() =>
                 {
+                    // The dialog changes the cursor as it opens and closes, so the caller's own is
+                    // put back afterwards.
+                    var cursor = Mouse.OverrideCursor;
                     var dlg = new PasswordDialog();
                     dialogResult = dlg.ShowDialog();
                     password = dlg.Password;
+                    Mouse.OverrideCursor = cursor;
                 }));
 
                 if (dialogResult.HasValue && dialogResult.Value)
@@ -137,6 +142,7 @@ namespace AutoMate.Importing
                     result = AML3ConversionResult.Canceled;
                 }
             }
+            import.Dispose();
 
             return result;
         }
